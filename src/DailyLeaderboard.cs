@@ -110,7 +110,7 @@ public class DailyLeaderboard : MonoBehaviour
     public void GetDailyScoreData()
     {
 		var leaderboard = UnityEngine.Social.CreateLeaderboard();
-        leaderboard.id = "YOUR_LEADERBOARD_ID";
+        leaderboard.id = GPGSlds.leaderboard_high_score_leaderboard;
 		leaderboard.timeScope = UnityEngine.SocialPlatforms.TimeScope.AllTime;
         try
         {
@@ -118,7 +118,7 @@ public class DailyLeaderboard : MonoBehaviour
             // Requests the top 25 public daily scores; profiles are then loaded for their user ids
             // before the table is built.
             GooglePlayGames.PlayGamesPlatform.Instance.LoadScores(
-                "YOUR_LEADERBOARD_ID", //Leaderboard ID. Get this from the google Play dev console.
+                GPGSlds.leaderboard_high_score_leaderboard, //Leaderboard ID. Get this from the google Play dev console.
                 GooglePlayGames.BasicApi.LeaderboardStart.TopScores,
                 25,
                 GooglePlayGames.BasicApi.LeaderboardCollection.Public,

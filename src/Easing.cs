@@ -27,7 +27,8 @@ public class Easing {
         else return Easing.EaseIn(2 * t, e) / 2;
     }
     public static float EaseOutIn(float t, EasingType e) {
-        return EaseInOut(1 - t, e);
+        if (t > 0.5f) return Easing.EaseIn(2 * t - 1, e) / 2 + 0.5f;
+        else return Easing.EaseOut(2 * t, e) / 2;
     }
 
     public static float EaseIn(float t, EasingType e) {

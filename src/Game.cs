@@ -250,17 +250,15 @@ public class Game : MonoBehaviour
 
     private static IEnumerator InitBlocks()
     {
-        // Unassigned slots are (0,0), so IsIn treats cell (0,0) as taken and a mixer never lands
-        // there.
         var mixBlocks = new Vector2[NumOfMixers];
 
         for (var i = 0; i < NumOfMixers; i++)
         {
-            // Random.Range with ints excludes the upper bound, so mixers land in x 0..12 and y
-            // 0..7, never the last column or row.
-            var rand = new Vector2(Random.Range(0, 13), Random.Range(0, 8));
-            while (rand.IsIn(mixBlocks))
-                rand = new Vector2(Random.Range(0, 13), Random.Range(0, 8));
+            // Random.Range with ints excludes the upper bound, so mixers land on any cell; only the
+            // slots already chosen are compared.
+            var rand = new Vector2(Random.Range(0, Width), Random.Range(0, Height));
+            while (rand.IsIn(mixBlocks.Take(i).ToArray()))
+                rand = new Vector2(Random.Range(0, Width), Random.Range(0, Height));
 
             mixBlocks[i] = rand;
         }
@@ -290,7 +288,7 @@ public class Game : MonoBehaviour
                 scale.duration = 0.5f;
 
                 rot.from = new Vector3(0f, 0f, -5f);
-                rot.from = new Vector3(0f, 0f, 5f);
+                rot.to = new Vector3(0f, 0f, 5f);
                 rot.duration = 0.1f;
                 rot.style = UITweener.Style.PingPong;
 
@@ -381,19 +379,19 @@ public class Game : MonoBehaviour
 
         // Thresholds are independent, so a 30-block group reports all four achievements.
         if (SelectedBlocks.Count >= 30)
-            Social.ReportProgress("ACHIEVEMENT_ID_30_BLOCKS", 100, success => { });
+            Social.ReportProgress(GPGSlds.achievement_clear_a_30_block, 100, success => { });
 
         if (SelectedBlocks.Count >= 25)
-            Social.ReportProgress("ACHIEVEMENT_ID_25_BLOCKS", 100, success => { });
+            Social.ReportProgress(GPGSlds.achievement_clear_a_25_block, 100, success => { });
 
         if (SelectedBlocks.Count >= 20)
-            Social.ReportProgress("ACHIEVEMENT_ID_20_BLOCKS", 100, success => { });
+            Social.ReportProgress(GPGSlds.achievement_clear_a_20_block, 100, success => { });
 
         if (SelectedBlocks.Count >= 15)
-            Social.ReportProgress("ACHIEVEMENT_ID_15_BLOCKS", 100, success => { });
+            Social.ReportProgress(GPGSlds.achievement_clear_a_15_block, 100, success => { });
 
         if (SelectedBlocks.Count >= 7)
-            Social.ReportScore(SelectedBlocks.Count, "LEADERBOARD_ID_LARGEST_GROUP", success => { });
+            Social.ReportScore(SelectedBlocks.Count, GPGSlds.leaderboard_biggest_combo, success => { });
 
         SelectedBlocks.Clear();
 
@@ -643,6 +641,6 @@ public class Game : MonoBehaviour
         if (!Social.localUser.authenticated)
             return;
 
-        Social.ReportScore(currentScore, "LEADERBOARD_ID_HIGH_SCORE", success => { });
+        Social.ReportScore(currentScore, GPGSlds.leaderboard_high_score_leaderboard, success => { });
     }
 }
