@@ -64,10 +64,11 @@ public static class Host
         if (SceneManager.GetActiveScene().name != "Game" || x < 0 || x >= Game.Width || y < 0 || y >= Game.Height)
             return "no block there";
         var tile = Game.TileGrid[x, y];
-        if (tile.Block != null)
+        var block = tile.Block;
+        if (block != null)
         {
-            tile.Block.OnPress(true);
-            tile.Block.OnPress(false);
+            block.OnPress(true);
+            block.OnPress(false);
         }
         else
         {
@@ -122,8 +123,8 @@ public static class Host
             for (var y = 0; y < Game.Height; y++)
                 screen.AppendLine(new string(Enumerable.Range(0, Game.Width).Select(x => Letter(Game.TileGrid[x, y].Block)).ToArray()));
         foreach (var row in objects.Select(o => o.GetComponent<DailyLeaderboardItem>()).Where(r => r != null && Alpha(r.transform) > 0f))
-            screen.AppendLine($"row {row.name}: {row.Rank.text} {row.PlayerName.text} {row.Score.text}"
-                + (row.GetComponent<UISprite>().color == Color.green ? " (green)" : string.Empty));
+            screen.AppendLine(($"row {row.name}: {row.Rank.text} {row.PlayerName.text} {row.Score.text}"
+                + (row.GetComponent<UISprite>().color == Color.green ? " (green)" : string.Empty)).TrimEnd());
         var audio = Audio.Instance;
         screen.AppendLine($"music: {(audio.MusicSource.isPlaying ? "on" : "off")}, volume {audio.MusicSource.volume:0.00}; "
             + $"sounds played: {audio.SoundSource.oneShotCount}; banner: {(Ads.BannerView?.Shown == true ? "shown" : "hidden")}");
