@@ -42,8 +42,7 @@ public class JobTests : GameTest
         Assert.Contains("Score: Score: 0\nLevel: Level: 1\nGoal: Goal: 3,000", screen);
         Assert.Equal(Game.TotalBlocks, string.Concat(BoardLines()).Count(char.IsUpper));
         Assert.Equal(Game.NumOfMixers, Count('M'));
-        Assert.Contains("music: on", screen);
-        Assert.Contains("banner: shown", screen);
+        Assert.Contains("music: on, volume 1.00; sounds played: 126; banner: shown", screen);
         Assert.Equal(new Vector3(13 * 80f, -8 * 80f), Game.TileGrid[13, 8].transform.localPosition);
         Assert.Equal(Game.TileGrid[13, 8].transform.localPosition, At(13, 8).transform.localPosition);
     }
