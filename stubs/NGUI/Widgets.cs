@@ -25,18 +25,18 @@ public class UISprite : UIWidget
     public string spriteName;
 }
 
-/// <summary>Setting a new value calls onChange.</summary>
-public class UIToggle : MonoBehaviour
+/// <summary>A control holding a value; setting a new value calls onChange.</summary>
+public abstract class UIValueControl<T> : MonoBehaviour
 {
     public Action onChange;
-    private bool _value;
+    private T _value;
 
-    public bool value
+    public T value
     {
         get => _value;
         set
         {
-            if (_value == value)
+            if (Equals(_value, value))
                 return;
             _value = value;
             onChange?.Invoke();
@@ -44,23 +44,12 @@ public class UIToggle : MonoBehaviour
     }
 }
 
-/// <summary>Setting a new value calls onChange.</summary>
-public class UIPopupList : MonoBehaviour
+public class UIToggle : UIValueControl<bool>
 {
-    public Action onChange;
-    private string _value;
+}
 
-    public string value
-    {
-        get => _value;
-        set
-        {
-            if (_value == value)
-                return;
-            _value = value;
-            onChange?.Invoke();
-        }
-    }
+public class UIPopupList : UIValueControl<string>
+{
 }
 
 public class UIButton : MonoBehaviour
