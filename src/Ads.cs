@@ -13,10 +13,6 @@ public class Ads : MonoBehaviour {
 
     // Use this for initialization
     void Start() {
-        // With AdFree set, nothing below runs, so BannerView and _rewardBasedVideoAd stay null.
-        if (Helpers.GetBool("AdFree")) {
-            return;
-        }
         var appId = "YOUR_ADMOB_APP_ID";
         MobileAds.Initialize(appId);
 
@@ -29,8 +25,12 @@ public class Ads : MonoBehaviour {
 
 
         RequestRewardedVideo();
-        RequestBanner();
         StartCoroutine(AdLoop());
+        // With AdFree set, no banner is made, so BannerView stays null.
+        if (Helpers.GetBool("AdFree")) {
+            return;
+        }
+        RequestBanner();
     }
 
     /// <summary>
@@ -79,10 +79,10 @@ public class Ads : MonoBehaviour {
 
     public static void ShowAds(bool show) {
         if (show) {
-            BannerView.Show();
+            BannerView?.Show();
         }
         else {
-            BannerView.Hide();
+            BannerView?.Hide();
         }
     }
 

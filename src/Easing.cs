@@ -36,7 +36,7 @@ public class Easing {
         float easing = 1;
         switch (e) {
             case EasingType.Step:
-                easing = t;
+                easing = t < 0.5f ? 0 : 1;
                 break;
             case EasingType.Linear:
                 easing = t;

@@ -125,6 +125,7 @@ public class Game : MonoBehaviour
 
     private static GameObject _startGo;
     public static List<Block> MixBlocks;
+    private static Coroutine _jiggleMixers;
     public static LevelRestore LevelRestore;
 
     [UsedImplicitly]
@@ -235,6 +236,8 @@ public class Game : MonoBehaviour
         MixBlocksLeft = NumOfMixers;
         BlocksRemaining = TotalBlocks;
         MixBlocks.Clear();
+        if (_jiggleMixers != null)
+            Mono.StopCoroutine(_jiggleMixers);
         BonusEarned = 0;
         PercentCleared = 0;
 
@@ -303,7 +306,7 @@ public class Game : MonoBehaviour
 
         // Waits for the spawn drops before starting the jiggle loop.
         yield return new WaitForSeconds(2f);
-        Mono.StartCoroutine(JiggleMixers());
+        _jiggleMixers = Mono.StartCoroutine(JiggleMixers());
     }
 
     /// <summary>
@@ -613,7 +616,7 @@ public class Game : MonoBehaviour
 
     /// <summary>
     /// Restarts every mixer's jiggle every 10 seconds, staggered 0.1 s per list position, until no
-    /// mixers remain.
+    /// mixers remain or RefreshLevel stops it for the next level.
     /// </summary>
     private static IEnumerator JiggleMixers()
     {

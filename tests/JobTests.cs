@@ -152,6 +152,12 @@ public class JobTests : GameTest
         EndRound(Pair, 13, 8);
         Assert.False(GameObject.Find("Replay Label").GetComponent<UIButton>().isEnabled);
         Assert.Equal("\"Replay Label\" is disabled", Host.Click("Replay Label"));
+
+        PlayerPrefs.SetInt("AdFree", 1);
+        Host.Start();
+        StartGame();
+        EndRound(Pair, 13, 8);
+        Assert.Contains("Score: Score: 0\nLevel: Level: 1", Host.Execute("click Replay Label"));
     }
 
     [Fact]
@@ -180,6 +186,14 @@ public class JobTests : GameTest
         screen = Host.Execute("click Main Menu");
         Assert.StartsWith("== Intro ==", screen);
         Assert.Contains("banner: hidden", screen);
+
+        PlayerPrefs.SetInt("AdFree", 1);
+        Ads.BannerView = null; // as in a new run of the program: no banner is made ad-free
+        Host.Start();
+        StartGame();
+        EndRound(Pair, 13, 8);
+        Host.Execute("click GameOver Label");
+        Assert.StartsWith("== Intro ==", Host.Execute("click Main Menu"));
     }
 
     [Fact]
