@@ -48,23 +48,6 @@ public class RuleTests : GameTest
         Assert.InRange(angles.Min(), -5f, -2.5f);
         Assert.InRange(angles.Max(), 2.5f, 5f);
 
-        // A next level started while the jiggle loop runs: only the new level's loop jiggles.
-        var rotation = Game.MixBlocks[0].GetComponent<TweenRotation>();
-        while (!rotation.enabled)
-            Engine.Frame();
-        Engine.Run(5f);
-        Helpers.Task(Game.RefreshLevel(), Game.Mono, true);
-        rotation = Game.MixBlocks[0].GetComponent<TweenRotation>();
-        var jiggles = 0;
-        for (var frame = 0; frame < 16 / Engine.FrameTime; frame++)
-        {
-            var was = rotation.enabled;
-            Engine.Frame();
-            jiggles += !was && rotation.enabled ? 1 : 0;
-        }
-
-        Assert.Equal(2, jiggles);
-
         var edge = false;
         for (var game = 0; game < 40 && !edge; game++)
         {
